@@ -43,7 +43,7 @@ namespace RetroChatPreAlpha
             var panelHeader = new Panel { Dock = DockStyle.Top, Height = 76, BackColor = Color.FromArgb(0, 175, 240) };
             var lblTitle = new Label { Text = "RetroChat Pre-Alpha v0.1.0", Font = new Font("Tahoma", 15f, FontStyle.Bold), ForeColor = Color.White, AutoSize = true, Location = new Point(18, 14) };
             panelHeader.Controls.Add(lblTitle);
-            var lblSub = new Label { Text = "Classic 2010 Messenger & VoIP Desktop Client", Font = new Font("Tahoma", 9f, FontStyle.Regular), ForeColor = Color.FromArgb(230, 248, 255), AutoSize = true, Location = new Point(20, 44) };
+            var lblSub = new Label { Text = "Classic 2010 Messenger && VoIP Desktop Client", Font = new Font("Tahoma", 9f, FontStyle.Regular), ForeColor = Color.FromArgb(230, 248, 255), AutoSize = true, Location = new Point(20, 44) };
             panelHeader.Controls.Add(lblSub);
             this.Controls.Add(panelHeader);
 
@@ -51,7 +51,7 @@ namespace RetroChatPreAlpha
             {
                 Text = "Welcome to the RetroChat Pre-Alpha Desktop Client!\r\n\r\n" +
                        "• Launches the standalone 2010 RetroChat Messenger window\r\n" +
-                       "• Two-way Voice, Video, Screen Share, Friends & Servers\r\n" +
+                       "• Two-way Voice, Video, Screen Share, Friends && Servers\r\n" +
                        "• Official GitHub: github.com/example-dev/RetroChat",
                 Location = new Point(22, 92),
                 Size = new Size(430, 88),
