@@ -3,8 +3,8 @@
 # at the path LaunchStandaloneWindow tries first for Edge (Program Files is empty under Mono).
 set -e
 cd "$(dirname "$0")/.."
+dotnet build src -nologo -v q
 exe=src/bin/Debug/net48/RetroChatPreAlpha.exe
-[ -f "$exe" ] || dotnet build src
 mkdir -p run/Microsoft/Edge/Application
 cp stubs/browser 'run/Microsoft\Edge\Application\msedge.exe'
 cp stubs/browser run/Microsoft/Edge/Application/msedge.exe
